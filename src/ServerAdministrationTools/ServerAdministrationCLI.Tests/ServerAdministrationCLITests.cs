@@ -12,18 +12,19 @@ namespace ServerAdministrationCLI.Tests
     {
         static readonly string sExe = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../ServerAdministrationCLI/bin/Debug/net48/ServerAdministrationCLI.exe"));
 
-        // Starts the built exe under mono, as a user would, and returns its output lines
+        // Starts the built exe under mono, as a user would, with the sample computers beside the tests, and returns its output lines
         static string[] Run(params string[] Args)
         {
             ProcessStartInfo Start = new ProcessStartInfo("mono") { RedirectStandardOutput = true };
             Start.ArgumentList.Add(sExe);
             foreach (string Arg in Args) Start.ArgumentList.Add(Arg);
+            Start.Environment["REMOTE_REGISTRY_PATH"] = AppContext.BaseDirectory;
 
             using (Process Cli = Process.Start(Start))
             {
                 string sOutput = Cli.StandardOutput.ReadToEnd();
                 Cli.WaitForExit();
-                return sOutput.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                return sOutput.TrimEnd('\n').Split('\n');
             }
         }
 
@@ -49,6 +50,46 @@ namespace ServerAdministrationCLI.Tests
 
             Assert.NotEmpty(aLines);
             Assert.All(aLines, sLine => Assert.True(IPAddress.TryParse(sLine, out IPAddress Address) && Address.AddressFamily == AddressFamily.InterNetwork, sLine));
+        }
+
+        [Fact]
+        public void GetOSOfNamedComputer()
+        {
+            Assert.Equal(new[] { "Windows Server 2019 Standard" }, Run("--C", "SERVER01", "--GetOS"));
+        }
+
+        [Fact]
+        public void GetSWListsBothUninstallKeysSortedAndSkipsNoDisplayName()
+        {
+            string[] aSoftware =
+            {
+                "7-Zip 19.00 (x64) 19.00",
+                "Microsoft Office \"Click-to-Run\" Extensibility Component 16.0.4266.1001",
+                "Java 8 Update 211 8.0.2110.12",
+                "Notepad++ (32-bit x86) 7.8.1"
+            };
+
+            Assert.Equal(aSoftware, Run("--ComputerName", "SERVER01", "--GetSW"));
+        }
+
+        [Fact]
+        public void GetCPUCountsProcessors()
+        {
+            Assert.Equal(new[] { "2" }, Run("--C", "SERVER01", "--GetCPU"));
+        }
+
+        [Fact]
+        public void LocalComputerIsServedByItsName()
+        {
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "SERVER01.reg"), Path.Combine(AppContext.BaseDirectory, Environment.MachineName + ".reg"), true);
+
+            Assert.Equal(new[] { "Windows Server 2019 Standard" }, Run("--GetOS"));
+        }
+
+        [Fact]
+        public void UnknownComputerCannotConnect()
+        {
+            Assert.Equal(new[] { "!! Unable to connect to the computer: NOSUCH !!", "Error Message: The network path was not found." }, Run("--C", "NOSUCH", "--GetOS"));
         }
     }
 }
