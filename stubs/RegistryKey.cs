@@ -16,11 +16,13 @@ namespace Microsoft.Win32
 
         private readonly Dictionary<string, Dictionary<string, string>> dKeys;
         private readonly string sName;
+        private readonly string sPrefix; // what the names of this key's subkeys begin with
 
         private RegistryKey(Dictionary<string, Dictionary<string, string>> Keys, string Name)
         {
             dKeys = Keys;
             sName = Name;
+            sPrefix = Name == "" ? "" : Name + "\\";
         }
 
         public static RegistryKey OpenRemoteBaseKey(RegistryHive Hive, string MachineName, RegistryView View)
@@ -55,7 +57,7 @@ namespace Microsoft.Win32
 
         public RegistryKey OpenSubKey(string Name)
         {
-            string sKey = (sName == "" ? "" : sName + "\\") + Name.TrimEnd('\\');
+            string sKey = sPrefix + Name.TrimEnd('\\');
 
             // A key stands in the file by its own line or by a line of a key below it
             if (dKeys.Keys.Any(k => k.Equals(sKey, StringComparison.OrdinalIgnoreCase) || k.StartsWith(sKey + "\\", StringComparison.OrdinalIgnoreCase))) return new RegistryKey(dKeys, sKey);
@@ -73,8 +75,6 @@ namespace Microsoft.Win32
 
         public string[] GetSubKeyNames()
         {
-            string sPrefix = sName == "" ? "" : sName + "\\";
-
             return dKeys.Keys.Where(k => k.StartsWith(sPrefix, StringComparison.OrdinalIgnoreCase) && k.Length > sPrefix.Length)
                 .Select(k => k.Substring(sPrefix.Length).Split('\\')[0])
                 .Distinct(StringComparer.OrdinalIgnoreCase).ToArray();
