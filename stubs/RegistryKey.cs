@@ -35,8 +35,6 @@ namespace Microsoft.Win32
 
             foreach (string sLine in File.ReadLines(sFile).Select(s => s.Trim()))
             {
-                Match mValue = Regex.Match(sLine, @"^""((?:[^""\\]|\\.)*)""=""((?:[^""\\]|\\.)*)""$");
-
                 if (sLine.StartsWith("[" + sHive, StringComparison.OrdinalIgnoreCase) && sLine.EndsWith("]"))
                 {
                     string sKey = sLine.Substring(sHive.Length + 1, sLine.Length - sHive.Length - 2).TrimEnd('\\');
@@ -46,9 +44,10 @@ namespace Microsoft.Win32
                 {
                     Values = null;
                 }
-                else if (Values != null && mValue.Success)
+                else if (Values != null)
                 {
-                    Values[Unescape(mValue.Groups[1].Value)] = Unescape(mValue.Groups[2].Value);
+                    Match mValue = Regex.Match(sLine, @"^""((?:[^""\\]|\\.)*)""=""((?:[^""\\]|\\.)*)""$");
+                    if (mValue.Success) Values[Unescape(mValue.Groups[1].Value)] = Unescape(mValue.Groups[2].Value);
                 }
             }
 
