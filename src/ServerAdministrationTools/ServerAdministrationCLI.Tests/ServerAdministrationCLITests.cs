@@ -11,7 +11,7 @@ namespace ServerAdministrationCLI.Tests
     {
         static readonly string sExe = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../ServerAdministrationCLI/bin/Debug/net48/ServerAdministrationCLI.exe"));
 
-        // Starts the built exe under mono, as a user would, with the sample computers beside the tests, and returns its output lines
+        // Starts the built exe under mono, as a user would, with the sample computers beside the tests, and returns its output lines once it exits without a crash
         static string[] Run(params string[] Args)
         {
             ProcessStartInfo Start = new ProcessStartInfo("mono") { RedirectStandardOutput = true };
@@ -23,6 +23,7 @@ namespace ServerAdministrationCLI.Tests
             {
                 string sOutput = Cli.StandardOutput.ReadToEnd();
                 Cli.WaitForExit();
+                Assert.Equal(0, Cli.ExitCode);
                 return sOutput.TrimEnd('\n').Split('\n');
             }
         }
@@ -40,6 +41,18 @@ namespace ServerAdministrationCLI.Tests
         public void GetIPOfNamedComputer()
         {
             Assert.Equal(new[] { "127.0.0.1" }, Run("--C", "localhost", "--GetIP"));
+        }
+
+        [Fact]
+        public void GetIPOfHostThatDoesNotResolve()
+        {
+            Assert.Equal("!! Unable to connect to the computer: nosuch.invalid !!", Run("--C", "nosuch.invalid", "--GetIP")[0]);
+        }
+
+        [Fact]
+        public void ComputerWithNoSwitchAfterItDoesNothing()
+        {
+            Assert.Equal(new[] { "" }, Run("--C", "SERVER01"));
         }
 
         [Fact]
@@ -85,10 +98,12 @@ namespace ServerAdministrationCLI.Tests
             Assert.Equal(new[] { "Windows Server 2019 Standard" }, Run("--GetOS"));
         }
 
-        [Fact]
-        public void UnknownComputerCannotConnect()
+        [Theory]
+        [InlineData("--GetOS")]
+        [InlineData("--GetCPU")]
+        public void UnknownComputerCannotConnect(string sSwitch)
         {
-            Assert.Equal(new[] { "!! Unable to connect to the computer: NOSUCH !!", "Error Message: The network path was not found." }, Run("--C", "NOSUCH", "--GetOS"));
+            Assert.Equal(new[] { "!! Unable to connect to the computer: NOSUCH !!", "Error Message: The network path was not found." }, Run("--C", "NOSUCH", sSwitch));
         }
     }
 }

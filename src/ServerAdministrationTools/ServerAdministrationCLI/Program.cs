@@ -59,6 +59,7 @@ namespace ServerAdministrationCLI
                 // Computer Name Specified
                 if (Args[i] == "--ComputerName" | Args[i] == "--C")
                 {
+                    if (i + 2 >= Args.Length) break;
                     if (Args[i + 2] == "--GetIP") GetComputerIPv4Address(Args[i + 1]);
                     if (Args[i + 2] == "--GetOS") GetComputerOS(Args[i + 1]);
                     if (Args[i + 2] == "--GetSW") GetComputerSoftwareInstalled(Args[i + 1]);
@@ -68,7 +69,7 @@ namespace ServerAdministrationCLI
                 }
 
                 // Computer Name (No Computer Specified)
-                else if (Args[i] != "--ComputerName" | Args[i] == "--C") // Note: If there is a better etiquete for AND/OR maths just change it..
+                else if (Args[i] == "--GetIP" | Args[i] == "--GetOS" | Args[i] == "--GetSW" | Args[i] == "--GetCPU") // Note: If there is a better etiquete for AND/OR maths just change it..
                 {
                     if (Args[i] == "--GetIP") GetComputerIPv4Address(Environment.MachineName);
                     if (Args[i] == "--GetOS") GetComputerOS(Environment.MachineName);
@@ -95,7 +96,8 @@ namespace ServerAdministrationCLI
             try
             {
 
-                using (RegistryKey rk = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, ComputerName, RegistryView.Registry64).OpenSubKey(sRegistry))
+                using (RegistryKey rkBase = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, ComputerName, RegistryView.Registry64))
+                using (RegistryKey rk = rkBase.OpenSubKey(sRegistry))
                 {
                     try
                     {
@@ -125,7 +127,8 @@ namespace ServerAdministrationCLI
             { 
                 try
                 {
-                    using (RegistryKey rkUninstall = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, ComputerName, RegistryView.Registry64).OpenSubKey(sUninstall))
+                    using (RegistryKey rkBase = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, ComputerName, RegistryView.Registry64))
+                    using (RegistryKey rkUninstall = rkBase.OpenSubKey(sUninstall))
                     {
                         List<string> Software = new List<string> { };
 
@@ -170,9 +173,17 @@ namespace ServerAdministrationCLI
         {
             // '::1' is an IPv6 address
 
-            foreach (IPAddress Address in Dns.GetHostEntry(ComputerName).AddressList)
+            try
             {
-                if (Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) Console.WriteLine(Address.ToString());
+                foreach (IPAddress Address in Dns.GetHostEntry(ComputerName).AddressList)
+                {
+                    if (Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) Console.WriteLine(Address.ToString());
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("!! Unable to connect to the computer: " + ComputerName + " !!");
+                Console.WriteLine("Error Message: " + ex.Message);
             }
         }
 
@@ -180,10 +191,21 @@ namespace ServerAdministrationCLI
         {
             string sRegistry = @"HARDWARE\DESCRIPTION\System\CentralProcessor";
 
-            RegistryKey rk = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, ComputerName, RegistryView.Registry64).OpenSubKey(sRegistry);
-            Array aCPUs = rk.GetSubKeyNames();
+            try
+            {
+                using (RegistryKey rkBase = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, ComputerName, RegistryView.Registry64))
+                using (RegistryKey rk = rkBase.OpenSubKey(sRegistry))
+                {
+                    Array aCPUs = rk.GetSubKeyNames();
 
-            Console.WriteLine(aCPUs.Length.ToString());
+                    Console.WriteLine(aCPUs.Length.ToString());
+                }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("!! Unable to connect to the computer: " + ComputerName + " !!");
+                Console.WriteLine("Error Message: " + ex.Message);
+            }
         }
 
     }
