@@ -134,13 +134,13 @@ namespace ServerAdministrationCLI
 
                         foreach (string sGetSubkeyNames in rkUninstall.GetSubKeyNames())
                         {
-                            using (RegistryKey rkSubKope = rkUninstall.OpenSubKey(sGetSubkeyNames))
+                            using (RegistryKey rkSubKey = rkUninstall.OpenSubKey(sGetSubkeyNames))
                             {
-                                if (Convert.ToString(rkSubKope.GetValue("DisplayName")) != "")
+                                if (Convert.ToString(rkSubKey.GetValue("DisplayName")) != "")
                                 {
                                     try
                                     {
-                                        Software.Add(Convert.ToString(rkSubKope.GetValue("DisplayName")) + " " + Convert.ToString(rkSubKope.GetValue("DisplayVersion")));
+                                        Software.Add(Convert.ToString(rkSubKey.GetValue("DisplayName")) + " " + Convert.ToString(rkSubKey.GetValue("DisplayVersion")));
                                     }
                                     catch (Exception ex)
                                     {
