@@ -132,9 +132,9 @@ namespace ServerAdministrationCLI
                     {
                         List<string> Software = new List<string> { };
 
-                        foreach (string sGetSubkeyNames in rkUninstall.GetSubKeyNames())
+                        foreach (string sSubKeyName in rkUninstall.GetSubKeyNames())
                         {
-                            using (RegistryKey rkSubKey = rkUninstall.OpenSubKey(sGetSubkeyNames))
+                            using (RegistryKey rkSubKey = rkUninstall.OpenSubKey(sSubKeyName))
                             {
                                 if (Convert.ToString(rkSubKey.GetValue("DisplayName")) != "")
                                 {
